@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AnimalAI : MonoBehaviour
+{
+    public string animalName;
+}
