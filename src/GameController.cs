@@ -391,6 +391,11 @@ public class GameController : MonoBehaviour
         AudioController.Play("jungle_drums");
     }
 
+    void Update()
+    {
+        UpdateMultiplicators();
+    }
+
     /// <summary>
     /// Counts down each player's multiplier time by the frame delta. MultiTimeOver is called on
     /// every frame where mp_time is at or below zero, not only once.
@@ -1455,7 +1460,7 @@ public class GameController : MonoBehaviour
         {
             resolutionLabel.text = "< " + resolutionLabel.text;
         }
-        else if (counter == 1)
+        else if (counter == 0)
         {
             resolutionLabel.text = resolutionLabel.text + " >";
         }
