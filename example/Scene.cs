@@ -45,7 +45,7 @@ public static class Scene
         GameObject menu = game.mainMenuGameobject = Child(game.guiBackground, "Main Menu", false);
         game.musicSlider = Add<UISlider>(menu, "Music Volume");
         game.sfxSlider = Add<UISlider>(menu, "SFX Volume");
-        game.levelLabel = Label(menu, "Level", "  AFRICA >");
+        game.levelLabel = Label(menu, "Level Name", "  AFRICA >");
         game.levelImage = Add<UISprite>(menu, "Level Picture");
         game.levelImage.spriteName = "lvlpic_africa";
         game.gameTimeLabel = Label(menu, "Match Length", "< 02:00 >");
