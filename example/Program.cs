@@ -120,7 +120,7 @@ public static class Program
         {
             string joined = string.Join(" ", game.playerSettingTiles.Select(t => t.deviceLabel.text).Where(t => t.Length > 0));
             parts.Add("menu: level [" + game.levelLabel.text + "] " + game.levelImage.spriteName + ", time [" + game.gameTimeLabel.text
-                + "], resolution [" + game.resolutionLabel.text + "], pads [" + joined + "]" + (Shown(game.playerSettingsNextButton) ? ", Next" : ""));
+                + "], resolution [" + game.resolutionLabel.text + "], screen " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " fullscreen" : " windowed") + ", pads [" + joined + "]" + (Shown(game.playerSettingsNextButton) ? ", Next" : ""));
         }
         if (Shown(game.applyQuestionGO))
             parts.Add("question: " + game.applyQuestionLabel.text);
@@ -132,7 +132,10 @@ public static class Program
             parts.Add("timer " + game.timerLabel.text);
         foreach (PlayerScoreGUI panel in game.scoreGUIs.Where(p => Shown(p.gameObject)))
         {
-            parts.Add(panel.gameObject.name.Replace("Score Panel ", "P") + " " + panel.scoreLabel.text
+            // The player's colour, as the other game scripts ask the controller for it.
+            Color color = game.PlayerNumberToColor(game.scoreGUIs.IndexOf(panel) + 1);
+            parts.Add(panel.gameObject.name.Replace("Score Panel ", "P") + " " + string.Format("#{0:X2}{1:X2}{2:X2}", (int)(color.r * 255), (int)(color.g * 255), (int)(color.b * 255))
+                + " " + panel.scoreLabel.text
                 + (Shown(panel.multiplicatorLabel.gameObject) ? " " + panel.multiplicatorLabel.text : "")
                 + (Shown(panel.placeSprite.gameObject) ? " " + panel.placeSprite.spriteName : ""));
         }
