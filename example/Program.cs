@@ -66,9 +66,10 @@ public static class Program
                 return chooser != null;
             case "3 score":
                 int points;
-                if (number && int.TryParse(words[2], out points))
-                    game.AddScore((int)value, points);
-                return number;
+                if (!number || !int.TryParse(words[2], out points))
+                    return false;
+                game.AddScore((int)value, points);
+                return true;
             case "1 outbreak":
                 GameController.Outbreak = true;
                 return true;
@@ -139,7 +140,8 @@ public static class Program
                 + (Shown(panel.multiplicatorLabel.gameObject) ? " " + panel.multiplicatorLabel.text : "")
                 + (Shown(panel.placeSprite.gameObject) ? " " + panel.placeSprite.spriteName : ""));
         }
-        if (GameController.GameEnds)
+        // The end screen shows from the match's end until a button of its dialog tears the level down.
+        if (GameController.GameEnds && Shown(game.scoreGUIsGameObject))
         {
             IEnumerable<string> rows = game.endScoreGUIs.Where(r => Shown(r.gameObject)).Select(r => r.playerLabel.text + " " + r.scoreLabel.text);
             parts.Add("end: " + string.Join(", ", rows));
