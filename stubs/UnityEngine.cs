@@ -47,14 +47,9 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>Destroys a game object with its components and children.</summary>
         public static void Destroy(Object obj)
         {
-            if (obj is Component component)
-            {
-                component.gameObject.components.Remove(component);
-                component.destroyed = true;
-                return;
-            }
             GameObject go = (GameObject)obj;
             foreach (Transform child in go.transform.children.ToList())
                 Destroy(child.gameObject);
