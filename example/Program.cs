@@ -44,7 +44,6 @@ public static class Program
     {
         float value = 0;
         bool number = words.Length > 1 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
-        AnimalChooser chooser = number ? Scene.Chooser(game, (int)value) : null;
         switch (words.Length + " " + words[0])
         {
             case "2 wait":
@@ -57,13 +56,15 @@ public static class Program
                 game.AddPlayer(pads[words[1]]);
                 return true;
             case "2 choose":
-                if (chooser != null)
-                    game.ChooseAnimal(chooser.player, chooser.transform.parent);
-                return chooser != null;
             case "2 cancel":
-                if (chooser != null)
+                AnimalChooser chooser = number ? Scene.Chooser(game, (int)value) : null;
+                if (chooser == null)
+                    return false;
+                if (words[0] == "choose")
+                    game.ChooseAnimal(chooser.player, chooser.transform.parent);
+                else
                     game.CancelAnimal(chooser.player);
-                return chooser != null;
+                return true;
             case "3 score":
                 int points;
                 if (!number || !int.TryParse(words[2], out points))
