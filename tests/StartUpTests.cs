@@ -44,9 +44,7 @@ public class StartUpTests
     [Fact]
     public void NothingSavedGivesTheDefaults()
     {
-        PlayerPrefs.Load(null);
-        GameController game = Scene.Build();
-        Engine.Run(Engine.frameTime);
+        GameController game = Play.Menu();
 
         Assert.Equal(1f, AudioController.GetCategory("SFX").Volume);
         Assert.Equal(1f, game.musicSlider.value);
