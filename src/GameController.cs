@@ -269,7 +269,8 @@ public class GameController : MonoBehaviour
         if (PlayerPrefs.HasKey("Res_H") == true)
         {
             // Searches the available modes for the saved width and height. If none match,
-            // currentResolution keeps its previous value.
+            // the current screen mode is kept.
+            currentResolution = Screen.currentResolution;
             Resolution[] ress = Screen.resolutions;
 
             foreach (Resolution res in ress)

@@ -53,4 +53,19 @@ public class StartUpTests
         Assert.True(game.shadowToggle.value);
         Assert.Equal(1, QualitySettings.vSyncCount);
     }
+
+    [Fact]
+    public void ASavedModeThatIsGoneKeepsTheCurrentMode()
+    {
+        PlayerPrefs.Load(null);
+        PlayerPrefs.SetInt("Res_W", 1024);
+        PlayerPrefs.SetInt("Res_H", 768);
+        GameController game = Scene.Build();
+        Engine.Run(9);
+
+        Assert.Equal((2560, 1440), (Screen.width, Screen.height));
+        Assert.Equal("< 2560x1440", game.resolutionLabel.text);
+        game.PreviousResolution();
+        Assert.Equal("< 1920x1080 >", game.resolutionLabel.text);
+    }
 }
