@@ -654,8 +654,10 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void RestartLevel()
 	{
-        // Stats are stored before the score GUIs and player scores are reset below.
-        SetPlayerPoints(players);
+        // Stats are stored before the score GUIs and player scores are reset below, unless the
+        // match end has already stored them.
+        if (!GameEnds)
+            SetPlayerPoints(players);
 
         foreach (PlayerScoreGUI scoreGUI in scoreGUIs)
         {
@@ -710,7 +712,8 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void ExitLevel()
     {
-        SetPlayerPoints(players);
+        if (!GameEnds)
+            SetPlayerPoints(players);
 
         foreach (PlayerScoreGUI scoreGUI in scoreGUIs)
         {
