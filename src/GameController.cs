@@ -485,8 +485,8 @@ public class GameController : MonoBehaviour
     /// </summary>
     private void RemovePlayer(int number)
     {
-        List<Player> newPlayer = new List<Player>(players);
-        foreach (Player player in newPlayer)
+        List<Player> playersCopy = new List<Player>(players);
+        foreach (Player player in playersCopy)
         {
             if (player.playerNumber == number)
             {
@@ -547,12 +547,12 @@ public class GameController : MonoBehaviour
     /// </summary>
     private void RefreshTrophys()
     {
-        List<Player> newPlayer = (from Player player in players
+        List<Player> rankedPlayers = (from Player player in players
                          orderby player.score descending
                          select player).ToList();
 
         int counter = 1;
-        foreach (Player player in newPlayer)
+        foreach (Player player in rankedPlayers)
         {
             scoreGUIs[player.playerNumber - 1].SetPlace(counter);
             counter++;            
@@ -1183,12 +1183,12 @@ public class GameController : MonoBehaviour
         foreach (EndScoreGui endScoreGui in endScoreGUIs)
             endScoreGui.Hide();
 
-        List<Player> newPlayer = (from Player player in players
+        List<Player> rankedPlayers = (from Player player in players
                                     orderby player.score descending
                                     select player).ToList();
 
         int counter = 0;
-        foreach (Player player in newPlayer)
+        foreach (Player player in rankedPlayers)
         {
             // Slot 0 holds the winner. This assumes no more players than endScoreGUIs entries.
             endScoreGUIs[counter].SetScore(player.playerNumber, player.score);
@@ -1218,7 +1218,7 @@ public class GameController : MonoBehaviour
         if (isRampage)
             SteamManager.StatsAndAchievements.UnlockAchievement(SteamAchievement.ACH_RAMPAGE_WORLD);
 
-        SetPlayerPoints(newPlayer);
+        SetPlayerPoints(rankedPlayers);
 
         UICamera.Notify(endScoreOpenerGameObject, "OnClick", null);
 
