@@ -547,7 +547,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     private void RefreshTrophys()
     {
-        List<Player> rankedPlayers = (from Player player in players
+        List<Player> rankedPlayers = (from player in players
                          orderby player.score descending
                          select player).ToList();
 
@@ -916,11 +916,9 @@ public class GameController : MonoBehaviour
     private string SecondsToString(int secs)
     {
         TimeSpan t = TimeSpan.FromSeconds(secs);
-        string timer = string.Format("{0:D2}:{1:D2}",
+        return string.Format("{0:D2}:{1:D2}",
                                 t.Minutes,
                                 t.Seconds);
-
-        return timer;
     }
 
     public static string FormatScoreNumber( int score )
@@ -1183,7 +1181,7 @@ public class GameController : MonoBehaviour
         foreach (EndScoreGui endScoreGui in endScoreGUIs)
             endScoreGui.Hide();
 
-        List<Player> rankedPlayers = (from Player player in players
+        List<Player> rankedPlayers = (from player in players
                                     orderby player.score descending
                                     select player).ToList();
 
